@@ -42,13 +42,7 @@ namespace Microsoft.SharePoint
             XElement where = caml.Element("Where");
             if (where != null) items = items.Where(i => Matches(i, where.Elements().Single()));
             XElement order = caml.Element("OrderBy");
-            if (order != null)
-            {
-                XElement field = order.Element("FieldRef");
-                Func<SPListItem, object> key = i => i[(string)field.Attribute("Name")];
-                IComparer<object> comparer = Comparer<object>.Create(CompareValues);
-                items = (string)field.Attribute("Ascending") == "False" ? items.OrderByDescending(key, comparer) : items.OrderBy(key, comparer);
-            }
+            if (order != null) items = items.OrderBy(i => i[(string)order.Element("FieldRef").Attribute("Name")], Comparer<object>.Create(CompareValues));
             return new SPListItemCollection(this, items);
         }
 
