@@ -32,9 +32,10 @@ namespace SolvaRa
                         Subwebsite.AllowUnsafeUpdates = true;
                         SPFolder FileLogger = Subwebsite.Folders[carpeta];
                         bool noHaSubido = false;
+                        int intentos = 0;
 
-                        // Retries until the read and upload both succeed; any exception in the
-                        // body restarts the attempt with no limit or delay.
+                        // Retries a failed read or upload, a tenth of a second apart, and rethrows
+                        // the error of the tenth attempt.
                         while (!noHaSubido)
                         {
                             try
@@ -54,6 +55,8 @@ namespace SolvaRa
                             } catch
                             {
                                 noHaSubido = false;
+                                if (++intentos == 10) throw;
+                                System.Threading.Thread.Sleep(100);
                             }
 
                         }
@@ -192,14 +195,14 @@ namespace SolvaRa
             if (paramValues.Count == paramNames.Count)
             {
                 SPWeb web = null;
-                // The delegate only opens the web under elevation; the edits below run after
-                // RunWithElevatedPrivileges returns, on that elevated web.
+                SPSite site = null;
+                // The delegate only opens the site and its web under elevation; the edits below run
+                // after RunWithElevatedPrivileges returns, on that elevated web, and both are
+                // disposed at the end.
                 SPSecurity.CodeToRunElevated elevatedSPSite = delegate()
                 {
-                    using (SPSite site = new SPSite(spWeb.Site.Url))
-                    {
-                        web = site.OpenWeb();
-                    }
+                    site = new SPSite(spWeb.Site.Url);
+                    web = site.OpenWeb();
                 };
 
                 try
@@ -223,10 +226,14 @@ namespace SolvaRa
                 }
                 finally
                 {
-                    // web stays null if opening failed, so disposal is skipped then.
+                    // web and site stay null if opening them failed, so disposal is skipped then.
                     if (web != null)
                     {
                         web.Dispose();
+                    }
+                    if (site != null)
+                    {
+                        site.Dispose();
                     }
                 }
                 return true;
@@ -242,12 +249,11 @@ namespace SolvaRa
         {
             SPWeb spWeb = SPControl.GetContextWeb(HttpContext.Current);
             SPWeb web = null;
+            SPSite site = null;
             SPSecurity.CodeToRunElevated elevatedSPSite = delegate()
             {
-                using (SPSite site = new SPSite(spWeb.Site.Url))
-                {
-                    web = site.OpenWeb();
-                }
+                site = new SPSite(spWeb.Site.Url);
+                web = site.OpenWeb();
             };
 
             try
@@ -270,6 +276,10 @@ namespace SolvaRa
                 if (web != null)
                 {
                     web.Dispose();
+                }
+                if (site != null)
+                {
+                    site.Dispose();
                 }
             }
 

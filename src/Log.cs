@@ -61,7 +61,11 @@ namespace SolvaRa
                 {
                     writen = false;
                     var diff = DateTime.Now - start;
-                    if (diff.Minutes > 5) throw e;
+                    if (diff.Minutes > 5)
+                    {
+                        Cerrar();
+                        throw e;
+                    }
                 }
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using System.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
@@ -50,12 +51,16 @@ public class FuncionesSharepointTests
     }
 
     [Fact]
-    public void UploadFileToFolderStoresTheFileAndGetUserFindsAUser()
+    public void UploadFileToFolderStoresTheFileOrGivesUpOnAMissingOneAndGetUserFindsAUser()
     {
         string file = Path.GetTempFileName();
         File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
         FuncionesSharepoint.UploadFileToFolder(Path.GetDirectoryName(file), "Shared Documents", Path.GetFileName(file));
         Assert.Equal(new byte[] { 1, 2, 3 }, SPControl.GetContextWeb(HttpContext.Current).Folders["Shared Documents"].Files[Path.GetFileName(file)]);
         Assert.Equal("admin", FuncionesSharepoint.getUser("admin").LoginName);
+        HttpContext context = HttpContext.Current;
+        Task<Exception> missing = Task.Run(() => { HttpContext.Current = context; return Record.Exception(() => FuncionesSharepoint.UploadFileToFolder(Path.GetDirectoryName(file), "Shared Documents", "missing.txt")); });
+        Assert.True(missing.Wait(TimeSpan.FromSeconds(30)), "the upload of a missing file never ends");
+        Assert.IsType<FileNotFoundException>(missing.Result);
     }
 }

@@ -71,9 +71,9 @@ namespace SolvaRa.MenuWebPart
         /// </summary>
         protected void PintaMenu (SPListItem itemMenu)
         {
-            // Turns the request URL into a site-relative path without the leading slash, in lower
-            // case, to compare it with DestinationURL.
-            string url =Request.Url.ToString().Replace(spWeb.Site.Url,string.Empty).Remove(0,1).ToLower();
+            // Turns the request URL, without its query string, into a site-relative path without the
+            // leading slash, in lower case, to compare it with DestinationURL.
+            string url =Request.Url.ToString().Split('?')[0].ToLower().Replace(spWeb.Site.Url.ToLower(),string.Empty).Remove(0,1);
 
             #region obtenemos el enlace de container
             // Finds the active level-2 entry that points at the current page, so its parent can be
@@ -91,7 +91,7 @@ namespace SolvaRa.MenuWebPart
                     breadcrum = true;
             }
 
-            queryFilter = "<Where><And><Eq><FieldRef Name='Level' /><Value Type='Number'>2</Value></Eq><And><Eq><FieldRef Name='Active' /><Value Type='Boolean'>1</Value></Eq><And><Eq><FieldRef Name='Language' /><Value Type='Lookup'>" + idioma + "</Value></Eq><Eq><FieldRef Name='ParentCategory' /><Value Type='Lookup'>" + itemMenu["Title"] + "</Value></Eq></And></And></And></Where><OrderBy><FieldRef Name='Position' Ascending='True' /></OrderBy>";
+            queryFilter = "<Where><And><Eq><FieldRef Name='Level' /><Value Type='Number'>2</Value></Eq><And><Eq><FieldRef Name='Active' /><Value Type='Boolean'>1</Value></Eq><And><Eq><FieldRef Name='Language' /><Value Type='Lookup'>" + idioma + "</Value></Eq><Eq><FieldRef Name='ParentCategory' /><Value Type='Lookup'>" + System.Security.SecurityElement.Escape(Convert.ToString(itemMenu["Title"])) + "</Value></Eq></And></And></And></Where><OrderBy><FieldRef Name='Position' Ascending='True' /></OrderBy>";
 
             SPListItemCollection MenuSubItems = FuncionesSharepoint.getItemsFromList(listaMenu, queryFilter);
 

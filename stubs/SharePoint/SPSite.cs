@@ -60,7 +60,7 @@ namespace Microsoft.SharePoint
     {
         public Guid ID { get; } = Guid.NewGuid();
         public SPSite Site { get { return new SPSite(SPSite.siteId); } }
-        public Dictionary<string, SPList> Lists { get; } = new Dictionary<string, SPList>(StringComparer.OrdinalIgnoreCase);
+        public SPListCollection Lists { get; } = new SPListCollection();
         public Dictionary<string, SPFolder> Folders { get; } = new Dictionary<string, SPFolder>(StringComparer.OrdinalIgnoreCase);
         public Dictionary<string, SPUser> AllUsers { get; } = new Dictionary<string, SPUser>(StringComparer.OrdinalIgnoreCase);
         public bool AllowUnsafeUpdates { get; set; }
@@ -68,6 +68,20 @@ namespace Microsoft.SharePoint
         public void Update() { }
 
         public void Dispose() { }
+    }
+
+    /// <summary>A web's lists, by title.</summary>
+    public class SPListCollection : Dictionary<string, SPList>
+    {
+        public SPListCollection() : base(StringComparer.OrdinalIgnoreCase) { }
+
+        /// <summary>The list with this title, or null when there is none.</summary>
+        public SPList TryGetList(string title)
+        {
+            SPList list;
+            TryGetValue(title, out list);
+            return list;
+        }
     }
 
     public class SPFolder

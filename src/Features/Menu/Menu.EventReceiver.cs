@@ -42,23 +42,29 @@ namespace SolvaRa.Features.Menu
                 {
                     web.AllowUnsafeUpdates = true;
 
-                    // Language goes first; if it is missing, the exception means Menu is not
-                    // deleted either.
-                    SPList MyList = web.Lists["Language"];
-                    MyList.Delete();
-                    web.Update();
+                    // A list that is already gone is skipped, so Menu is deleted even without
+                    // Language.
+                    SPList MyList = web.Lists.TryGetList("Language");
+                    if (MyList != null)
+                    {
+                        MyList.Delete();
+                        web.Update();
+                    }
 
 
-                    MyList = web.Lists["Menu"];
-                    MyList.Delete();
-                    web.Update();
+                    MyList = web.Lists.TryGetList("Menu");
+                    if (MyList != null)
+                    {
+                        MyList.Delete();
+                        web.Update();
+                    }
 
                     web.AllowUnsafeUpdates = false;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // Every failure, not only a missing list, is reported with this message.
-                    throw (new Exception("List not exist."));
+                    web.AllowUnsafeUpdates = false;
+                    throw (new Exception("Lists not deleted.", ex));
                 }
             
         }
