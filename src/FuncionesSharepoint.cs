@@ -31,12 +31,12 @@ namespace SolvaRa
                         SPWeb Subwebsite = site.OpenWeb();
                         Subwebsite.AllowUnsafeUpdates = true;
                         SPFolder FileLogger = Subwebsite.Folders[carpeta];
-                        bool noHaSubido = false;
+                        bool haSubido = false;
                         int intentos = 0;
 
                         // Retries a failed read or upload, a tenth of a second apart, and rethrows
                         // the error of the tenth attempt.
-                        while (!noHaSubido)
+                        while (!haSubido)
                         {
                             try
                             {
@@ -50,11 +50,11 @@ namespace SolvaRa
                                 // name.
                                 FileLogger.Files.Add(Nombre, ByReadContent, true);
                                 FileLogger.Update();
-                                noHaSubido = true;
+                                haSubido = true;
 
                             } catch
                             {
-                                noHaSubido = false;
+                                haSubido = false;
                                 if (++intentos == 10) throw;
                                 System.Threading.Thread.Sleep(100);
                             }

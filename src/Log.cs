@@ -10,16 +10,15 @@ namespace SolvaRa
     /// </summary>
     class Log
     {
-        private StreamWriter Filename;
+        private StreamWriter writer;
 
         public Log()
         {
             try
             {
-                string direccion = null;
-                direccion = System.Web.HttpContext.Current.Server.MapPath("/_layouts/Minoza-Consulting/Menu Web Part/Log/Error.log");
+                string direccion = System.Web.HttpContext.Current.Server.MapPath("/_layouts/Minoza-Consulting/Menu Web Part/Log/Error.log");
                 // true opens the file in append mode.
-                Filename = new StreamWriter(direccion, true);
+                writer = new StreamWriter(direccion, true);
             }
             catch (Exception e)
             {
@@ -32,7 +31,7 @@ namespace SolvaRa
         {
             try
             {
-                Filename = new StreamWriter(url, true);
+                writer = new StreamWriter(url, true);
             }
             catch (Exception e)
             {
@@ -50,8 +49,8 @@ namespace SolvaRa
             {
                 try
                 {
-                    this.Filename.WriteLine(DateTime.Now + " " + texto + "\r\n");
-                    this.Filename.Flush();
+                    this.writer.WriteLine(DateTime.Now + " " + texto + "\r\n");
+                    this.writer.Flush();
                     writen = true;   
                     // Closes the writer after the first write, so any later Write on this instance
                     // fails.
@@ -74,7 +73,7 @@ namespace SolvaRa
         {
             try
             {
-                Filename.Close();
+                writer.Close();
             }
             catch (Exception e)
             {
